@@ -4,8 +4,6 @@
 using DevExpress.XtraEditors;
 using DevExpress.XtraGrid;
 
-using DRARARO_Utils.BusinnesInteractionInterfaces;
-using DRARARO_Utils.GridHelpers;
 
 #endregion
 namespace NorroTix

@@ -8,7 +8,6 @@ using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 
 using DevExpress.XtraEditors;
-using DevExpress.XtraTab;
 
 namespace NorroTix
 {

@@ -642,9 +642,8 @@ namespace NorroTix
                 if (sfd.ShowDialog() == DialogResult.OK) fullFileName = sfd.FileName;
                 else return "";
 
-                // The chosen folder is remembered as the next starting directory. This assumes the
-                // chosen path contains a backslash.
-                CommonUtils.setUserAppDataRegistryValue("FormularExportPath", sfd.FileName.Substring(0, sfd.FileName.LastIndexOf("\\")));
+                // The chosen folder is remembered as the next starting directory.
+                CommonUtils.setUserAppDataRegistryValue("FormularExportPath", Path.GetDirectoryName(sfd.FileName));
 	        }
 
 			// The existing file is removed first; if it is locked the user sees the error and
@@ -1137,7 +1136,7 @@ STATUS, CREATOR, DATE_CR) values((select coalesce(max(SSA_ID), 0) + 1 from [Clas
         public static DataTable GetTerminInitialCode(int CL_ID)
         {
             string query = "select CLT_ID, INITIAL_CODE, INITIAL_ID, SOURCE_FILES from Admin.GEO_CLASSIF_IMPORT_INFO where CL_ID = @CL_ID";
-            return DBEngine.GetDataTable(CommandType.Text, query, new string[] { "CL_ID " }, new object[] { CL_ID });
+            return DBEngine.GetDataTable(CommandType.Text, query, new string[] { "CL_ID" }, new object[] { CL_ID });
         }
 
         public static void InsertGeoClassifImportInfo(int CL_ID, int CLT_ID, int INITIAL_CODE, int PROCESS_ID, string INITIAL_DATA, string RESULT)
