@@ -1,9 +1,9 @@
 -- The classifier database in MariaDB's dialect. SQL Server schemas are MariaDB databases: Classif, Main,
 -- Admin and dbo (functions and procedures). Running the file again recreates everything from scratch.
-drop database if exists Classif;
 drop database if exists Main;
 drop database if exists Admin;
 drop database if exists dbo;
+drop database if exists Classif;
 create database Classif character set utf8mb4;
 create database Main character set utf8mb4;
 create database Admin character set utf8mb4;

@@ -32,6 +32,7 @@ namespace DRARARO_Utils
             Rule(@"\[(\w+)\]\.\[(\w+)\]\.\[(\w+)\]", "$2.$3"),
             Rule(@"\[([A-Za-z_]\w*)\]", "$1"),
             Rule(@"\bas\s+varchar\b", "as char"),
+            Rule(@"\bas\s+float\b", "as double"),
             Rule(@"with\s*\(\s*UPDLOCK\s*\)", ""),
             Rule(@"\+(?=\s*')|(?<='\s*)\+", "||"),
             Rule(@"^\s*(usp\w+)\s+(@\w+(?:\s*,\s*@\w+)*)\s*$", "call dbo.$1($2)"),

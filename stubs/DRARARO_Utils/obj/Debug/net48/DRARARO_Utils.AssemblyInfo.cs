@@ -13,7 +13,7 @@ using System.Reflection;
 [assembly: System.Reflection.AssemblyCompanyAttribute("DRARARO_Utils")]
 [assembly: System.Reflection.AssemblyConfigurationAttribute("Debug")]
 [assembly: System.Reflection.AssemblyFileVersionAttribute("1.0.0.0")]
-[assembly: System.Reflection.AssemblyInformationalVersionAttribute("1.0.0+265481d31c6a734e82d25b3bc4e519c36b088217")]
+[assembly: System.Reflection.AssemblyInformationalVersionAttribute("1.0.0+64fcaf7e128ba5ee6704034d14b0d0b25c746704")]
 [assembly: System.Reflection.AssemblyProductAttribute("DRARARO_Utils")]
 [assembly: System.Reflection.AssemblyTitleAttribute("DRARARO_Utils")]
 [assembly: System.Reflection.AssemblyVersionAttribute("1.0.0.0")]
