@@ -35,5 +35,5 @@ export NORROTIX_CONNECTION=${NORROTIX_CONNECTION:-"Server=127.0.0.1;Database=dbo
 
 dotnet build tests/Tests.csproj -c Release -nologo -v q
 dotnet build example/Example.csproj -c Release -nologo -v q
-RUNNER=$(find ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net452 -name xunit.console.exe | head -1)
+RUNNER=$(find "${NUGET_PACKAGES:-$HOME/.nuget/packages}"/xunit.runner.console/2.9.3/tools/net452 -name xunit.console.exe | head -1)
 xvfb-run -a mono "$RUNNER" tests/bin/Release/net48/Tests.dll -parallel none

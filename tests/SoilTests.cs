@@ -68,14 +68,14 @@ public class SoilTests
     [Fact]
     public void ImportRestoresTheExportedRowsAndRaisesTheDataVersion()
     {
-        int n = Db.NewSoil();
+        int n = Db.NewSoil(), m = Db.NewSoil();
         string file = Path.GetTempFileName();
         DBHelper.GetSoilClassifiersXML().Save(file);
         int version = DataVersion();
         Db.Exec("update Classif.CL_SOIL_CLASS set SC_NAME = 'changed' where SC_ID = @p0", n);
         Db.Exec("delete from Classif.CL_FACTOR_TYPE_VAL_RANGE where VR_ID = @p0", n);
         Db.Exec("update Classif.CL_SOIL_SUBKIND_ADJ set STATUS = 'H' where SSA_ID = @p0", n);
-        Db.Exec("delete from Classif.CL_SOIL_SUBKIND_ADJ where SSA_NAME = @p0", "Adj " + n);
+        Db.Exec("delete from Classif.CL_SOIL_SUBKIND_ADJ where SSA_ID = @p0", m);
         dsDataLoadLog log = new dsDataLoadLog();
         GridView view = new GridView();
 
@@ -83,7 +83,8 @@ public class SoilTests
 
         Assert.Equal("Class " + n, Db.Scalar("select SC_NAME from Classif.CL_SOIL_CLASS where SC_ID = @p0", n));
         Assert.Equal(2m, Db.Scalar("select VR_MAX from Classif.CL_FACTOR_TYPE_VAL_RANGE where VR_ID = @p0", n));
-        Assert.Equal("A", Db.Scalar("select STATUS from Classif.CL_SOIL_SUBKIND_ADJ where SSA_NAME = @p0", "Adj " + n));
+        Assert.Equal("A", Db.Scalar("select STATUS from Classif.CL_SOIL_SUBKIND_ADJ where SSA_ID = @p0", n));
+        Assert.Equal("A", Db.Scalar("select STATUS from Classif.CL_SOIL_SUBKIND_ADJ where SSA_NAME = @p0", "Adj " + m));
         Assert.Equal(version + 1, DataVersion());
         Assert.All(log.dtDataLoadLog, r => Assert.True(r.Complete));
         Assert.Equal(log.dtDataLoadLog.Rows.Count - 1, view.FocusedRowHandle);
