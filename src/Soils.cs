@@ -38,7 +38,7 @@ namespace NorroTix
         };
 
         /// <summary>Parent table.column, then child table.column.</summary>
-        static readonly string[,] Relations_ =
+        static readonly string[,] RelationColumns =
         {
             { "CL_UNIT.CLU_ID", "CL_FACTOR_TYPE.CLU_ID" },
             { "CL_FACTOR_TYPE.FT_ID", "CL_FACTOR_TYPE_VALUE.FT_ID" },
@@ -75,8 +75,8 @@ namespace NorroTix
             Namespace = "http://tempuri.org/Soils.xsd";
             foreach (string[] definition in Definitions)
                 Tables.Add(NewTable(definition[0]));
-            for (int i = 0; i < Relations_.GetLength(0); i++)
-                Relations.Add(Column(Relations_[i, 0]), Column(Relations_[i, 1]));
+            for (int i = 0; i < RelationColumns.GetLength(0); i++)
+                Relations.Add(Column(RelationColumns[i, 0]), Column(RelationColumns[i, 1]));
         }
 
         DataColumn Column(string tableAndColumn)
