@@ -30,7 +30,7 @@ namespace NorroTix.SoilsTableAdapters
         public int Fill(DataTable table)
         {
             table.Clear();
-            table.Load(Select("", null, null).CreateDataReader());
+            table.Load(GetData().CreateDataReader());
             return table.Rows.Count;
         }
 
