@@ -57,12 +57,12 @@ namespace NorroTix.SoilsTableAdapters
             string[] columns = table.Columns.Cast<DataColumn>().Select(c => c.ColumnName).ToArray();
             string[] key = table.PrimaryKey.Select(c => c.ColumnName).ToArray();
             string where = " where " + string.Join(" and ", key.Select(c => c + " = @o_" + c));
+            string[] originalNames = key.Select(c => "o_" + c).ToArray();
             foreach (DataRow row in table.Rows.Cast<DataRow>().Where(r => (r.RowState & states) != 0))
             {
                 object[] current = row.RowState == DataRowState.Deleted ? new object[0] : columns.Select(c => row[c]).ToArray();
                 object[] original = row.RowState == DataRowState.Added ? new object[0]
                     : key.Select(c => row[c, DataRowVersion.Original]).ToArray();
-                string[] originalNames = key.Select(c => "o_" + c).ToArray();
                 if (row.RowState == DataRowState.Added)
                     commands.Add(DBEngine.CreateCommand(CommandType.Text, "insert into Classif." + TableName + " (" + string.Join(", ", columns)
                         + ") values (" + string.Join(", ", columns.Select(c => "@" + c)) + ")", columns, current));
