@@ -1423,7 +1423,8 @@ ORDER BY c.SC_NAME, k.SK_GROUP, k.SK_SUBGROUP1, k.SK_TYPE1, k.SK_TYPE2, k.SK_KIN
         {
             string q = "delete from classif.cl_coordsys where id = @ID";
             // Any failure, for example a row that is still referenced, is reported as false
-            // instead of an exception. An id that matches nothing still returns true.
+            // instead of an exception (ExecCommand records it in LastException). An id that
+            // matches nothing still returns true.
             try
             {
                 DBEngine.ExecCommand(CommandType.Text, q, new string[] { "ID" }, new object[] { id });
@@ -1433,7 +1434,7 @@ ORDER BY c.SC_NAME, k.SK_GROUP, k.SK_SUBGROUP1, k.SK_TYPE1, k.SK_TYPE2, k.SK_KIN
                 return false;
             }
 
-            return true;
+            return DBEngine.LastException == null;
         }
         /// <summary>
         /// Сохранить запись в классификаторе 'Координатные системы'

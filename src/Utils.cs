@@ -541,10 +541,9 @@ namespace NorroTix
                 // the saved XML.
                 if (Val.Length > 0)
                 {
-                    // Values are appended without escaping; text containing "<" or "&" goes into
-                    // the XML as it stands.
+                    // Values are escaped as XML text.
                     xmlb.Append("<" + dc.ColumnName + ">");
-                    xmlb.Append(Val);
+                    xmlb.Append(Val.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;"));
                     xmlb.Append("</" + dc.ColumnName + ">");
                 }
                 else
@@ -745,9 +744,8 @@ namespace NorroTix
                     fillCommands.Add(DBEngine.CreateCommand(CommandType.Text, query)); // устанавливаем всем запись о смежных группах в статус - Неактуально
                     foreach (Soils.CL_SOIL_SUBKIND_ADJRow row in soil.CL_SOIL_SUBKIND_ADJ.Rows)
                     {
-                        // Names are compared after trimming; a name containing a quote breaks this
-                        // Select filter.
-                        adjRows = currSoil.CL_SOIL_SUBKIND_ADJ.Select(string.Format("SSA_NAME='{0}'", row.SSA_NAME.Trim()));
+                        // Names are compared after trimming, each quote doubled for the Select filter.
+                        adjRows = currSoil.CL_SOIL_SUBKIND_ADJ.Select(string.Format("SSA_NAME='{0}'", row.SSA_NAME.Trim().Replace("'", "''")));
                         if (adjRows.Length > 0)
                             adjIds += adjRows[0]["SSA_ID"] + ",";
                         else
@@ -917,15 +915,15 @@ STATUS, CREATOR, DATE_CR) values((select coalesce(max(SSA_ID), 0) + 1 from [Clas
                 {
                     if (pH <= 4) corrGround[1] = "высокая";
                     else if (pH <= 5) corrGround[1] = "средняя";
-                    else if (pH <= 6.5) corrGround[1] = "высокая";
+                    else if (pH <= 6.5) corrGround[1] = "низкая";
                 }
                 else
                 {
                     // Without filtrKoeff, pH is divided and concentrations multiplied by 1.3
-                    // before the same thresholds. Example: pH 7.8 gives 6.0, which rates high.
+                    // before the same thresholds. Example: pH 7.8 gives 6.0, which rates low.
                     if (pH / 1.3 <= 4) corrGround[1] = "высокая";
                     else if (pH / 1.3 <= 5) corrGround[1] = "средняя";
-                    else if (pH / 1.3 <= 6.5) corrGround[1] = "высокая";
+                    else if (pH / 1.3 <= 6.5) corrGround[1] = "низкая";
                 }
             }
 
@@ -955,13 +953,13 @@ STATUS, CREATOR, DATE_CR) values((select coalesce(max(SSA_ID), 0) + 1 from [Clas
                         if (filtrKoeff)
                         {
                             if (SO4 > 250 && SO4 <= 500) corrGround[3] = "низкая";
-                            else if (SO4 <= 1000) corrGround[3] = "средняя";
+                            else if (SO4 > 500 && SO4 <= 1000) corrGround[3] = "средняя";
                             else if (SO4 > 1000) corrGround[3] = "высокая";
                         }
                         else
                         {
                             if (SO4 * 1.3 > 250 && SO4 * 1.3 <= 500) corrGround[3] = "низкая";
-                            else if (SO4 * 1.3 <= 1000) corrGround[3] = "средняя";
+                            else if (SO4 * 1.3 > 500 && SO4 * 1.3 <= 1000) corrGround[3] = "средняя";
                             else if (SO4 * 1.3 > 1000) corrGround[3] = "высокая";
                         }
                     }
@@ -970,13 +968,13 @@ STATUS, CREATOR, DATE_CR) values((select coalesce(max(SSA_ID), 0) + 1 from [Clas
                         if (filtrKoeff)
                         {
                             if (SO4 > 500 && SO4 <= 1000) corrGround[3] = "низкая";
-                            else if (SO4 <= 1200) corrGround[3] = "средняя";
+                            else if (SO4 > 1000 && SO4 <= 1200) corrGround[3] = "средняя";
                             else if (SO4 > 1200) corrGround[3] = "высокая";
                         }
                         else
                         {
                             if (SO4 * 1.3 > 500 && SO4 * 1.3 <= 1000) corrGround[3] = "низкая";
-                            else if (SO4 * 1.3 <= 1200) corrGround[3] = "средняя";
+                            else if (SO4 * 1.3 > 1000 && SO4 * 1.3 <= 1200) corrGround[3] = "средняя";
                             else if (SO4 * 1.3 > 1200) corrGround[3] = "высокая";
                         }
                     }
@@ -985,13 +983,13 @@ STATUS, CREATOR, DATE_CR) values((select coalesce(max(SSA_ID), 0) + 1 from [Clas
                         if (filtrKoeff)
                         {
                             if (SO4 > 1000 && SO4 <= 1200) corrGround[3] = "низкая";
-                            else if (SO4 <= 1500) corrGround[3] = "средняя";
+                            else if (SO4 > 1200 && SO4 <= 1500) corrGround[3] = "средняя";
                             else if (SO4 > 1500) corrGround[3] = "высокая";
                         }
                         else
                         {
                             if (SO4 * 1.3 > 1000 && SO4 * 1.3 <= 1200) corrGround[3] = "низкая";
-                            else if (SO4 * 1.3 <= 1500) corrGround[3] = "средняя";
+                            else if (SO4 * 1.3 > 1200 && SO4 * 1.3 <= 1500) corrGround[3] = "средняя";
                             else if (SO4 * 1.3 > 1500) corrGround[3] = "высокая";
                         }
                     }
@@ -1020,7 +1018,7 @@ STATUS, CREATOR, DATE_CR) values((select coalesce(max(SSA_ID), 0) + 1 from [Clas
                 if (hard > 0)
                 {
                     if (hard > 5.3) corrGround[5] = "низкая";
-                    else if (hard >= 3 && hard < 5.3) corrGround[5] = "средняя";
+                    else if (hard >= 3 && hard <= 5.3) corrGround[5] = "средняя";
                     else corrGround[5] = "высокая";
                 }
 

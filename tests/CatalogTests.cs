@@ -135,6 +135,10 @@ public class CatalogTests
         int baltic = Db.Term(17, "Балтийская 1977", "");
         Assert.Equal(baltic, Utils.GetAltSysBaltId());
 
+        int network = Db.NewId();
+        Db.Exec("insert into Main.GBASE_NETWORK (ID, CL_CS_ID) values (@p0, @p1)", network, id);
+        Assert.False(DBHelper.DeleteCoordSys(id.ToString()));
+        Db.Exec("delete from Main.GBASE_NETWORK where ID = @p0", network);
         Assert.True(DBHelper.DeleteCoordSys(id.ToString()));
         Assert.Empty(DBHelper.GetCoordSys().Select("ID = " + id));
     }

@@ -69,6 +69,7 @@ public class SoilTests
     public void ImportRestoresTheExportedRowsAndRaisesTheDataVersion()
     {
         int n = Db.NewSoil(), m = Db.NewSoil();
+        Db.Exec("update Classif.CL_SOIL_SUBKIND_ADJ set SSA_NAME = @p0 where SSA_ID = @p1", "Грунт 'насыпной' " + m, m);
         string file = Path.GetTempFileName();
         DBHelper.GetSoilClassifiersXML().Save(file);
         int version = DataVersion();
@@ -84,7 +85,7 @@ public class SoilTests
         Assert.Equal("Class " + n, Db.Scalar("select SC_NAME from Classif.CL_SOIL_CLASS where SC_ID = @p0", n));
         Assert.Equal(2m, Db.Scalar("select VR_MAX from Classif.CL_FACTOR_TYPE_VAL_RANGE where VR_ID = @p0", n));
         Assert.Equal("A", Db.Scalar("select STATUS from Classif.CL_SOIL_SUBKIND_ADJ where SSA_ID = @p0", n));
-        Assert.Equal("A", Db.Scalar("select STATUS from Classif.CL_SOIL_SUBKIND_ADJ where SSA_NAME = @p0", "Adj " + m));
+        Assert.Equal("A", Db.Scalar("select STATUS from Classif.CL_SOIL_SUBKIND_ADJ where SSA_NAME = @p0", "Грунт 'насыпной' " + m));
         Assert.Equal(version + 1, DataVersion());
         Assert.All(log.dtDataLoadLog, r => Assert.True(r.Complete));
         Assert.Equal(log.dtDataLoadLog.Rows.Count - 1, view.FocusedRowHandle);

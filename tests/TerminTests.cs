@@ -63,14 +63,15 @@ public class TerminTests
         int cl = Db.Classifier();
         DataTable table = Utils.GetTermins(cl);
         DataRow row = table.NewRow();
-        row["name"] = "Gamma";
+        row["name"] = "Gamma < 10 & more";
         row["num"] = 2.25m;
         table.Rows.Add(row);
         string id = Utils.SetTermin(cl.ToString(), row);
-        Assert.Equal("<name>Gamma</name><num>2.25</num>", DBHelper.GetTermin(id)["CLT_DATA"]);
-        Assert.Equal("Gamma", DBHelper.GetTermin(id)["CLT_NAME"]);
+        Assert.Equal("<name>Gamma &lt; 10 &amp; more</name><num>2.25</num>", DBHelper.GetTermin(id)["CLT_DATA"]);
+        Assert.Equal("Gamma < 10 & more", DBHelper.GetTermin(id)["CLT_NAME"]);
 
         table = Utils.GetTermins(cl);
+        Assert.Equal("Gamma < 10 & more", table.Rows[0]["name"]);
         table.Rows[0]["name"] = "Delta";
         table.Rows[0]["num"] = DBNull.Value;
         Assert.Equal(id, Utils.SetTermin(cl.ToString(), table.DefaultView[0]));
@@ -199,12 +200,12 @@ public class TerminTests
         Db.Setting("InventCriticalBoreDate", "<val_bool>True</val_bool>");
         Db.Setting("InventCriticalNotCarbHardness", "<val_bool>false</val_bool>");
         Db.Setting("ESEDDocHyperLinkStart", "<val_str>http://docs/?id=</val_str>");
-        Db.Setting("ESEDDocHyperLinkEnd", "<val_str>/view</val_str>");
+        Db.Setting("ESEDDocHyperLinkEnd", "<val_str>/view?a=1&amp;b=&lt;2</val_str>");
         Assert.Equal("Иванов И.И.", DBHelper.GetGGOKGADirector());
         Assert.True(DBHelper.GetInventCriticalBoreDate());
         Assert.False(DBHelper.GetInventCriticalNotCarbHardness());
         Assert.Equal("http://docs/?id=", Utils.GetDocLinkStart());
-        Assert.Equal("/view", Utils.GetDocLinkEnd());
+        Assert.Equal("/view?a=1&b=<2", Utils.GetDocLinkEnd());
     }
 
     [Fact]
@@ -285,8 +286,11 @@ public class TerminTests
         Assert.Equal(new[] { "неагрес", "неагрес", "низкая", "низкая", "низкая", "средняя", "средняя", "низкая", "низкая", "высокая", "низкая", null },
             water);
         string[] soil = Utils.GetValuesCorrosiveGround(1200, -1, 7.8, -1, 0, 0.015, 0.01, 0.003, 600, 0.02, false, false);
-        Assert.Equal(new[] { null, "высокая", null, "средняя", "средняя", null, "средняя", "высокая", "средняя", "средняя", "высокая", "средняя" },
+        Assert.Equal(new[] { null, "низкая", null, "средняя", "средняя", null, "средняя", "высокая", "средняя", "средняя", "высокая", "средняя" },
             soil);
+        // Sulphates below the low band, hardness 5.3 and pH 6.0 in permeable water.
+        string[] edges = Utils.GetValuesCorrosiveGround(100, 2, 6.0, -1, 5.3, 0, 0, 0, 0, 0, true, true);
+        Assert.Equal(new[] { "низкая", "неагрес", "средняя" }, new[] { edges[1], edges[3], edges[5] });
     }
 
     [Fact]

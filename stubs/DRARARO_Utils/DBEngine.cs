@@ -25,8 +25,8 @@ namespace DRARARO_Utils
 
         static readonly KeyValuePair<string, string>[] Rewrites =
         {
-            Rule(@"([\w.]+)\.value\s*\(\s*'\((.*?)\)\[1\]'\s*,\s*'(.*?)'\s*\)", "cast(nullif(ExtractValue($1, '$2[1]'), '') as $3)"),
-            Rule(@"([\w.]+)\.query\s*\(\s*'\((.*?)\)'\s*\)", "ExtractValue($1, '$2')"),
+            Rule(@"([\w.]+)\.value\s*\(\s*'\((.*?)\)\[1\]'\s*,\s*'(.*?)'\s*\)", "cast(nullif(dbo.XmlDecode(ExtractValue($1, '$2[1]')), '') as $3)"),
+            Rule(@"([\w.]+)\.query\s*\(\s*'\((.*?)\)'\s*\)", "dbo.XmlDecode(ExtractValue($1, '$2'))"),
             Rule(@"set\s+(\w+)\.modify\s*\(\s*'replace value of \((\w+)\[1\]/text\(\)\)\[1\] with sql:variable\(""(@\w+)""\)'\s*\)",
                 "set $1 = UpdateXML($1, '$2[1]', concat('<$2>', $3, '</$2>'))"),
             Rule(@"\[(\w+)\]\.\[(\w+)\]\.\[(\w+)\]", "$2.$3"),
