@@ -318,13 +318,11 @@ and SSA_ID <> @SSA_ID and upper(ltrim(rtrim(SSA_NAME))) = upper(ltrim(rtrim(@SSA
             // An empty id or "0" both mean a new term.
             if (CLT_ID.Length == 0 || CLT_ID == "0")
             {
-                q = "insert Classif.CL_TERMIN (cl_id, clt_name, clt_data) values (@cl_id, @clt_name, @clt_data)";
-                DBEngine.ExecCommand(CommandType.Text, q, new string[] {"cl_id", "clt_name", "clt_data" }, 
-                    new object[] { CL_ID, CLT_NAME.Length > 200 ? CLT_NAME.Substring(0, 200) : CLT_NAME, XmlData });
-                // The new key is read with IDENT_CURRENT, which returns the last identity of the
-                // table for any session.
-                q = "select IDENT_CURRENT('Classif.CL_TERMIN')";
-                res = DBEngine.ExecQuery(q).Tables[0].Rows[0][0].ToString();
+                // The new key is read with SCOPE_IDENTITY in the same batch, so another session's
+                // insert does not change it.
+                q = "insert Classif.CL_TERMIN (cl_id, clt_name, clt_data) values (@cl_id, @clt_name, @clt_data); select SCOPE_IDENTITY()";
+                res = DBEngine.GetDataTable(CommandType.Text, q, new string[] {"cl_id", "clt_name", "clt_data" },
+                    new object[] { CL_ID, CLT_NAME.Length > 200 ? CLT_NAME.Substring(0, 200) : CLT_NAME, XmlData }).Rows[0][0].ToString();
             }
             else
             {
@@ -849,13 +847,11 @@ ORDER BY c.SC_NAME, k.SK_GROUP, k.SK_SUBGROUP1, k.SK_TYPE1, k.SK_TYPE2, k.SK_KIN
             // matches no row.
             if (SS_ID == "0")
             {
-                DBEngine.ExecCommand(CommandType.Text, @"insert Classif.CL_SOIL_SUBKIND
+                // The new id is read with SCOPE_IDENTITY in the same batch, as in SaveTermin.
+                res = DBEngine.GetDataTable(CommandType.Text, @"insert Classif.CL_SOIL_SUBKIND
                                     (CLT_ID,SG_ID,SS_NAME, SS_FC_R, SS_FC_G, SS_FC_B, CLT_BORE_ID,SS_ENABLE, SS_DESCR)
-                                    values(@CLT_ID,@SG_ID,@SS_NAME,@SS_FC_R,@SS_FC_G,@SS_FC_B, @CLT_BORE_ID, @SS_ENABLE, @SS_DESCR)",
-                                    names, values);
-
-                // The new id is read with IDENT_CURRENT on the table, as in SaveTermin.
-                res = DBEngine.ExecQuery("select IDENT_CURRENT('Classif.CL_SOIL_SUBKIND')").Tables[0].Rows[0][0].ToString();
+                                    values(@CLT_ID,@SG_ID,@SS_NAME,@SS_FC_R,@SS_FC_G,@SS_FC_B, @CLT_BORE_ID, @SS_ENABLE, @SS_DESCR); select SCOPE_IDENTITY()",
+                                    names, values).Rows[0][0].ToString();
             }
             else
             {
@@ -1014,9 +1010,8 @@ ORDER BY c.SC_NAME, k.SK_GROUP, k.SK_SUBGROUP1, k.SK_TYPE1, k.SK_TYPE2, k.SK_KIN
                 DBEngine.ExecCommand(System.Data.CommandType.Text, q,
                     new string[] { "CL_USL_ID", "CENTER_TYPE", "MARK_TYPE", "STATUS", "CL_USL_NAME", "NAME" }, p);
 
-                // After the insert, the table's current identity is returned, not the CL_USL_ID
-                // that was passed in.
-                res = DBEngine.GetCurrentIdentity("Classif.CL_USLOV");
+                // After the insert, the CL_USL_ID that was passed in is returned.
+                res = CL_USL_ID;
             }
             else
             {
@@ -1385,7 +1380,7 @@ ORDER BY c.SC_NAME, k.SK_GROUP, k.SK_SUBGROUP1, k.SK_TYPE1, k.SK_TYPE2, k.SK_KIN
 							and STATUS = 'A'");
             // The flag text must be "True" or "False" (any case) for Convert.ToBoolean. A missing
             // setting reads as false, and NULL XML content also gives false.
-            return d.Rows.Count>0 && Convert.ToBoolean(d.Rows[0][0]);
+            return d.Rows.Count>0 && d.Rows[0][0] != DBNull.Value && Convert.ToBoolean(d.Rows[0][0]);
         }
 		
 		/// <summary>
@@ -1396,7 +1391,7 @@ ORDER BY c.SC_NAME, k.SK_GROUP, k.SK_SUBGROUP1, k.SK_TYPE1, k.SK_TYPE2, k.SK_KIN
             DataTable d = DBEngine.GetDataTable(@"SELECT CLT_DATA.value('(val_bool)[1]', 'varchar(10)') from Classif.CL_TERMIN 
 							WHERE CL_ID = 7 AND CLT_DATA.value('(Unid)[1]', 'varchar(200)') = 'InventCriticalNotCarbHardness'
 							and STATUS = 'A'");
-            return d.Rows.Count>0 && Convert.ToBoolean(d.Rows[0][0]);
+            return d.Rows.Count>0 && d.Rows[0][0] != DBNull.Value && Convert.ToBoolean(d.Rows[0][0]);
         }
 
         public static DataTable GetCoordSys()

@@ -39,6 +39,7 @@ namespace NorroTix
                 return null;
             }
 
+            HasErrors = false;
             StringWriter stringWriter = new StringWriter();
             ds.WriteXmlSchema(stringWriter);
             // The schema comes from the Soils dataset's own structure, so validation checks the
@@ -49,8 +50,6 @@ namespace NorroTix
             // so all violations are collected before the check below.
             xmlDoc.Validate(MyValidationEvent);
 
-            // HasErrors is never reset, so after one failed file every later call on the same
-            // instance also returns null.
             if (HasErrors)
             {
                 LogRecordAdd("Обнаружены ошибки в выбранном ФОД. Возможно, формат ФОД не соответствует задаче.", true);
@@ -66,11 +65,11 @@ namespace NorroTix
                 // The file is read a second time here, since the validated XmlDocument is not
                 // passed to the dataset. This read can still throw on content that passed
                 // validation.
+                ds.Clear();
                 ds.ReadXml(reader);
             }
 
-            // The same Soils instance is returned on every call, so rows from earlier loads stay
-            // in it.
+            // The same Soils instance is returned on every call, holding only this file's rows.
             return ds;
         }
 

@@ -11,6 +11,9 @@ create or replace function IDENT_CURRENT(tableName varchar(200)) returns bigint
     return (select AUTO_INCREMENT - 1 from information_schema.tables
             where table_schema = substring_index(tableName, '.', 1) and table_name = substring_index(tableName, '.', -1));
 
+-- The identity value that this session's last insert made, in the same batch.
+create or replace function SCOPE_IDENTITY() returns bigint return last_insert_id();
+
 -- The text of an element as SQL Server's value() and query() give it: the predefined entities decoded, &amp; last.
 create or replace function XmlDecode(s longtext) returns longtext deterministic
     return replace(replace(replace(replace(replace(s, '&lt;', '<'), '&gt;', '>'), '&quot;', '"'), '&apos;', ''''), '&amp;', '&');

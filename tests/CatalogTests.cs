@@ -69,6 +69,8 @@ public class CatalogTests
         Assert.Equal("изменён", DBHelper.GetUslov().Select("CL_USL_ID = " + n)[0]["NAME"]);
         Assert.True(DBHelper.DeleteUslov(n.ToString()));
         Assert.False(DBHelper.CheckUslovRowValues(n, 1));
+        // A new sign below the highest id gets back its own id.
+        Assert.Equal((n - 1).ToString(), DBHelper.SaveUslov((n - 1).ToString(), mark, false));
 
         DataRow colour = DBHelper.GetUslovColor().NewRow();
         colour["CLT_CLASS_RANK"] = n;

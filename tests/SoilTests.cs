@@ -109,6 +109,9 @@ public class SoilTests
 
         File.WriteAllText(file, "<Soils xmlns=\"http://tempuri.org/Soils.xsd\"><VERSION_TABLE><PARAM_NAME>FODSoilClassifStructVer</PARAM_NAME>"
             + "<VER_NUM>99</VER_NUM></VERSION_TABLE><VERSION_TABLE><PARAM_NAME>FODSoilClassifDataVer</PARAM_NAME><VER_NUM>99</VER_NUM></VERSION_TABLE></Soils>");
+        // The same importer takes a valid file after a refused one, and holds only the last file's rows.
+        Assert.NotNull(import.LoadDataFromFOD(file));
+        Assert.Equal(2, import.LoadDataFromFOD(file).VERSION_TABLE.Rows.Count);
         int before = log.dtDataLoadLog.Rows.Count;
         Assert.False(Utils.UpdateSoilClassifiers(file, Import(log, new GridView())));
         Assert.Contains("обновление программы", log.dtDataLoadLog.FindByNMB(before + 1).Name);

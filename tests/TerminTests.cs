@@ -195,6 +195,8 @@ public class TerminTests
     {
         Assert.Equal("", DBHelper.GetGGOKGADirector());
         Assert.False(DBHelper.GetInventCriticalBoreDate());
+        Db.Setting("InventCriticalNotCarbHardness", "");
+        Assert.False(DBHelper.GetInventCriticalNotCarbHardness());
         Assert.Equal("", Utils.GetDocLinkStart());
         Db.Setting("GGOKGADirector", "<val_str>Иванов И.И.</val_str>");
         Db.Setting("InventCriticalBoreDate", "<val_bool>True</val_bool>");
