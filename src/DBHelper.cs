@@ -720,7 +720,7 @@ ORDER BY c.SC_NAME, k.SK_GROUP, k.SK_SUBGROUP1, k.SK_TYPE1, k.SK_TYPE2, k.SK_KIN
             StringBuilder sb = new StringBuilder("insert Classif.CL_TEXTURE_PATTERN(CLP_ID, CLT_ID)");
             List<string> names = new List<string>();
             List<object> values = new List<object>();
-            int x = 0;
+            int lastSelectEnd = 0;
             foreach (string s in p)
             {
                 if (s.Trim().Length == 0)
@@ -733,20 +733,20 @@ ORDER BY c.SC_NAME, k.SK_GROUP, k.SK_SUBGROUP1, k.SK_TYPE1, k.SK_TYPE2, k.SK_KIN
                 // Each pattern is looked up by text. A pattern with no match inserts NULL as
                 // CLP_ID.
                 sb.AppendLine(" select (select top 1 CLP_ID from Classif.CL_PATTERN where CLP_PATTERN =@" + name + ")," + clid);
-                // x records the length before the trailing "union all", so the final one can be
-                // cut off after the loop. x stays 0 when no pattern was kept.
-                x = sb.Length;
+                // lastSelectEnd records the length before the trailing "union all", so the final
+                // one can be cut off after the loop. It stays 0 when no pattern was kept.
+                lastSelectEnd = sb.Length;
                 sb.AppendLine(" union all ");
             }
             
             //если есть текстуры чтобы залить
-            if(x > 0)
-                sb.Remove(x, sb.Length - x);
+            if(lastSelectEnd > 0)
+                sb.Remove(lastSelectEnd, sb.Length - lastSelectEnd);
 
             // Existing links are always deleted first. When the list is empty, the texture ends up
             // with no patterns and no insert is issued.
             DBEngine.ExecCommand(delQ);
-            if (x > 0)
+            if (lastSelectEnd > 0)
                 DBEngine.ExecCommand(CommandType.Text, sb.ToString(), names.ToArray(), values.ToArray());
         }
         //Удаление текстуры

@@ -114,15 +114,15 @@ namespace NorroTix
     public class Logging
     {
         DevExpress.XtraGrid.GridControl grLog;
-        DevExpress.XtraGrid.Views.Grid.GridView gridView3;
+        DevExpress.XtraGrid.Views.Grid.GridView gvLog;
 
         dsDataLoadLog dsLog;
 
-        public Logging(dsDataLoadLog _dsLog, DevExpress.XtraGrid.GridControl _grLog, DevExpress.XtraGrid.Views.Grid.GridView _gridView3)
+        public Logging(dsDataLoadLog _dsLog, DevExpress.XtraGrid.GridControl _grLog, DevExpress.XtraGrid.Views.Grid.GridView _gvLog)
         {
             dsLog = _dsLog;
             grLog = _grLog;
-            gridView3 = _gridView3;
+            gvLog = _gvLog;
         }
 
         public int LogRecordAdd(string sName, bool isStartStep)
@@ -140,7 +140,7 @@ namespace NorroTix
                 row.DTStart = DateTime.Now;
             }
             dsLog.dtDataLoadLog.AdddtDataLoadLogRow(row);
-            gridView3.FocusedRowHandle = gridView3.RowCount - 1;
+            gvLog.FocusedRowHandle = gvLog.RowCount - 1;
             grLog.Refresh();
             // Pumps the message loop so the grid repaints during a long load on the UI thread.
             Application.DoEvents();

@@ -103,8 +103,8 @@ namespace NorroTix
 						gfCol.ColumnEdit = new RepositoryItemTextEdit();
 					else
 					{
-						string[] ewtEdit = xColumn.Attributes["type"].Value.Split('|');
-						switch (ewtEdit[0])
+						string[] editType = xColumn.Attributes["type"].Value.Split('|');
+						switch (editType[0])
 						{
 							case "bool":
 								RepositoryItemCheckEdit repEdit = new RepositoryItemCheckEdit();
@@ -140,8 +140,8 @@ namespace NorroTix
                                 // A "class" type without "|id" skips the column entirely; the
                                 // continue moves to the next schema node, so the column is not
                                 // added.
-                                if (ewtEdit.Length < 2) continue;
-								gfCol.ColumnEdit = GetInLineLookUpClassifier(ewtEdit[1]);
+                                if (editType.Length < 2) continue;
+								gfCol.ColumnEdit = GetInLineLookUpClassifier(editType[1]);
 								break;
 							case "image":
 								RepositoryItemPictureEdit repEditPict = new RepositoryItemPictureEdit();
@@ -462,12 +462,12 @@ namespace NorroTix
             string dateFormat = CommonUtils.GetDateShortFormat();
 
             DateTime dt;
-            object[] DataRow;
+            object[] dataRow;
             if (drSourceRow["CLT_DATA"] == null || drSourceRow["CLT_DATA"].ToString().Length == 0)
             {
                 // With no term data this array has only two slots, enough for CLT_ID; Rows.Add
                 // fills the remaining columns with their defaults.
-                DataRow = new object[2];
+                dataRow = new object[2];
             }
             else
             {
@@ -476,7 +476,7 @@ namespace NorroTix
 
                 XmlElement XDataElement = XData.DocumentElement;
 
-                DataRow = new object[dtDataTable.Columns.Count];
+                dataRow = new object[dtDataTable.Columns.Count];
 
                 foreach (XmlNode xDataRow in XDataElement.ChildNodes)
                 {
@@ -487,12 +487,12 @@ namespace NorroTix
                         term = term.Replace(".", decSep);
                     if (dtDataTable.Columns[colnum].DataType == typeof(DateTime) && DateTime.TryParse(term, out dt))
                         term = dt.ToString(dateFormat);
-                    DataRow.SetValue(term, colnum);
+                    dataRow.SetValue(term, colnum);
                 }
             }
-            DataRow.SetValue(CLT_ID, 0);
+            dataRow.SetValue(CLT_ID, 0);
 
-            return dtDataTable.Rows.Add(DataRow);
+            return dtDataTable.Rows.Add(dataRow);
         }
 
         public static string SetTermin(string CL_ID, DataRowView RowView)
@@ -576,14 +576,14 @@ namespace NorroTix
         /// <returns></returns>
         private static byte[] GetBytesFromString(string Bytes)
         {
-            string[] _Arr = Bytes.Split(',');
-            byte[] barr = new byte[_Arr.Length];
+            string[] items = Bytes.Split(',');
+            byte[] barr = new byte[items.Length];
             for (int i = 0; i < barr.Length; i++)
             {
                 // Empty items, as from ",," or a trailing comma, become 0 rather than throwing. An
                 // empty input gives a one-byte array {0}.
-                if (!string.IsNullOrEmpty(_Arr[i]))
-                    barr[i] = Convert.ToByte(_Arr[i]);
+                if (!string.IsNullOrEmpty(items[i]))
+                    barr[i] = Convert.ToByte(items[i]);
             }
             return barr;
         }
