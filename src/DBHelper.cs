@@ -249,8 +249,7 @@ and SSA_ID <> @SSA_ID and upper(ltrim(rtrim(SSA_NAME))) = upper(ltrim(rtrim(@SSA
         {
             // The table, schema and column names are formatted straight into the SQL text, so they
             // must be trusted identifiers and cannot be passed as parameters.
-            var exec = DBEngine.GetDataTable(String.Format("select max({0}) from {1}.{2}", PkFieldName, SchemaName, TableName));
-            var res = exec.Rows;
+            var res = DBEngine.GetDataTable(String.Format("select max({0}) from {1}.{2}", PkFieldName, SchemaName, TableName)).Rows;
             // возвращаем 0, если в таблице запись не обнаружена
             if (res[0][0] == DBNull.Value)
                 return 0;
@@ -997,7 +996,7 @@ ORDER BY c.SC_NAME, k.SK_GROUP, k.SK_SUBGROUP1, k.SK_TYPE1, k.SK_TYPE2, k.SK_KIN
             // An empty id saves nothing and returns an empty string. The id is supplied by the
             // caller and is not generated here.
             if (CL_USL_ID.Length == 0)
-                return res = "";
+                return "";
 
             // The same positional parameter array is used for insert and update. The update also
             // sets CL_USL_ID to itself.

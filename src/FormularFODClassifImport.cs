@@ -150,9 +150,7 @@ namespace NorroTix
 
         public dsDataLoadLog.dtDataLoadLogRow LogRecordGet(int iStep)
         {
-            dsDataLoadLog.dtDataLoadLogRow row;
-            row = dsLog.dtDataLoadLog.FindByNMB(iStep);
-            return row;
+            return dsLog.dtDataLoadLog.FindByNMB(iStep);
         }
 
         public void LogRecordSetValues(int iStep, string sName, DateTime dtStart, DateTime dtEnd, int iCompleted)

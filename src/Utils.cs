@@ -1183,7 +1183,7 @@ STATUS, CREATOR, DATE_CR) values((select coalesce(max(SSA_ID), 0) + 1 from [Clas
             DataTable dt = DBEngine.GetDataTable("select clt_id from Classif.CL_TERMIN where CL_ID = 3 and lower(CLT_NAME) = 'создано при конвертации работ модуля геопункты' and status = 'A'");
             if (dt.Rows.Count > 0)
             {
-                return Convert.ToInt32(dt.Rows[0][0]); ;
+                return Convert.ToInt32(dt.Rows[0][0]);
             }
             return id;
         }
@@ -1194,7 +1194,7 @@ STATUS, CREATOR, DATE_CR) values((select coalesce(max(SSA_ID), 0) + 1 from [Clas
             DataTable dt = DBEngine.GetDataTable("select clt_id from Classif.CL_TERMIN where CL_ID = 3 and lower(CLT_NAME) = 'создано при конвертации планшетов модуля пхцтп' and status = 'A'");
             if (dt.Rows.Count > 0)
             {
-                return Convert.ToInt32(dt.Rows[0][0]); ;
+                return Convert.ToInt32(dt.Rows[0][0]);
             }
             return id;
         }
@@ -1222,7 +1222,7 @@ STATUS, CREATOR, DATE_CR) values((select coalesce(max(SSA_ID), 0) + 1 from [Clas
             DataTable dt = DBEngine.GetDataTable("select clt_id from Classif.CL_TERMIN where CL_ID = 2 and lower(CLT_NAME) = '" + work_name + "' and status = 'A'");
             if (dt.Rows.Count > 0)
             {
-                return Convert.ToInt32(dt.Rows[0][0]); ;
+                return Convert.ToInt32(dt.Rows[0][0]);
             }
             return id;
         }
@@ -1232,7 +1232,7 @@ STATUS, CREATOR, DATE_CR) values((select coalesce(max(SSA_ID), 0) + 1 from [Clas
             DataTable dt = DBEngine.GetDataTable("select clt_id from Classif.CL_TERMIN where CL_ID = 2 and lower(CLT_NAME) like '%неизвест%' and status = 'A'");
             if (dt.Rows.Count > 0)
             {
-                return Convert.ToInt32(dt.Rows[0][0]); ;
+                return Convert.ToInt32(dt.Rows[0][0]);
             }
             return -1;
         }
@@ -1246,7 +1246,6 @@ STATUS, CREATOR, DATE_CR) values((select coalesce(max(SSA_ID), 0) + 1 from [Clas
         {
             DataTable dtTerm = DBHelper.GetAllTermins(cl_id.ToString());
             string columnDescr = "CLT_NAME";
-            string columnValue = cmbVal;
             if (hasNullValue)
             {
                 // The "<нет>" item has a null value, so it selects nothing.
@@ -1256,7 +1255,7 @@ STATUS, CREATOR, DATE_CR) values((select coalesce(max(SSA_ID), 0) + 1 from [Clas
             {
                 ImageComboBoxItem itemCmb = new ImageComboBoxItem();
                 itemCmb.Description = dataRow[columnDescr].ToString();
-                itemCmb.Value = dataRow[columnValue];
+                itemCmb.Value = dataRow[cmbVal];
                 cmb.Items.Add(itemCmb);
             }
         }
@@ -1386,7 +1385,6 @@ STATUS, CREATOR, DATE_CR) values((select coalesce(max(SSA_ID), 0) + 1 from [Clas
 
         public static string GeneratePlanshetPath(string num, int scaleId)
         {
-            int tst;
             int col;
             int row;
             bool colEven;
@@ -1400,10 +1398,8 @@ STATUS, CREATOR, DATE_CR) values((select coalesce(max(SSA_ID), 0) + 1 from [Clas
                     if (num.Length != 10) break;
                     string firstPart = num.Substring(0, 2);
                     string secondPart = num.Substring(2, 2);
-                    if (!int.TryParse(firstPart, out tst)) return string.Empty;
-                    row = tst;
-                    if (!int.TryParse(secondPart, out tst)) return string.Empty;
-                    col = tst;
+                    if (!int.TryParse(firstPart, out row)) return string.Empty;
+                    if (!int.TryParse(secondPart, out col)) return string.Empty;
                     colEven = col % 2 == 0;
                     rowEven = row % 2 == 0;
                     // Row/column parity picks one of four storage roots: both even 4, even row and
@@ -1425,10 +1421,8 @@ STATUS, CREATOR, DATE_CR) values((select coalesce(max(SSA_ID), 0) + 1 from [Clas
                     if (num.Length != 7) break;
                     firstPart = num.Substring(0, 2);
                     secondPart = num.Substring(2, 2);
-                    if (!int.TryParse(firstPart, out tst)) return string.Empty;
-                    row = tst;
-                    if (!int.TryParse(secondPart, out tst)) return string.Empty;
-                    col = tst;
+                    if (!int.TryParse(firstPart, out row)) return string.Empty;
+                    if (!int.TryParse(secondPart, out col)) return string.Empty;
                     colEven = col % 2 == 0;
                     rowEven = row % 2 == 0;
                     if (rowEven && colEven) leftPart = 4;
