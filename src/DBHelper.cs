@@ -987,7 +987,6 @@ ORDER BY c.SC_NAME, k.SK_GROUP, k.SK_SUBGROUP1, k.SK_TYPE1, k.SK_TYPE2, k.SK_KIN
 
         public static string SaveUslov(string CL_USL_ID, DataRow MARK, bool Exists)
         { string q;
-            string res;
             string CENTER_TYPE = MARK["CENTER_TYPE"].ToString();
             string MARK_TYPE = MARK["MARK_TYPE"].ToString();
             string STATUS = MARK["STATUS"].ToString();
@@ -1008,9 +1007,6 @@ ORDER BY c.SC_NAME, k.SK_GROUP, k.SK_SUBGROUP1, k.SK_TYPE1, k.SK_TYPE2, k.SK_KIN
                         values(@CL_USL_ID,@CENTER_TYPE,@MARK_TYPE,@STATUS,GetDate(),original_login(), @CL_USL_NAME, @NAME)";
                 DBEngine.ExecCommand(System.Data.CommandType.Text, q,
                     new string[] { "CL_USL_ID", "CENTER_TYPE", "MARK_TYPE", "STATUS", "CL_USL_NAME", "NAME" }, p);
-
-                // After the insert, the CL_USL_ID that was passed in is returned.
-                res = CL_USL_ID;
             }
             else
             {
@@ -1020,9 +1016,9 @@ ORDER BY c.SC_NAME, k.SK_GROUP, k.SK_SUBGROUP1, k.SK_TYPE1, k.SK_TYPE2, k.SK_KIN
             
                 DBEngine.ExecCommand(System.Data.CommandType.Text, q,
                     new string[] { "CL_USL_ID", "CENTER_TYPE", "MARK_TYPE", "STATUS", "CL_USL_NAME", "NAME" }, p);
-                res = CL_USL_ID;
             }
-            return res;
+            // After an insert as after an update, the CL_USL_ID that was passed in is returned.
+            return CL_USL_ID;
         }
 
         //Получить termins
